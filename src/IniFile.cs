@@ -75,12 +75,13 @@ namespace AxLDD2
             for (int i = 0; i < lines.Count; i++)
             {
                 string line = lines[i].Trim();
+                int equals = line.IndexOf('=');
                 if (line.StartsWith("["))
                 {
                     inSection = isSection(line, section);
                 }
-                else if (inSection && line.IndexOf('=') > 0
-                    && line.Substring(0, line.IndexOf('=')).Trim().Equals(key, StringComparison.OrdinalIgnoreCase))
+                else if (inSection && equals > 0
+                    && line.Substring(0, equals).Trim().Equals(key, StringComparison.OrdinalIgnoreCase))
                 {
                     return i;
                 }
