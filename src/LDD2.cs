@@ -213,7 +213,7 @@ namespace AxLDD2
         }
 
         /// <summary>
-        /// Returns the path of a copy of the input XML. Each child of the root gets DOC_ID and
+        /// Returns the path of a copy of the input XML. Each child element of the root gets DOC_ID and
         /// STATUS attributes ("OK" or "ER"), plus ER_DESCR on failure.
         /// </summary>
         public String addDocs(String path2XmlData)
@@ -281,7 +281,7 @@ namespace AxLDD2
                 XmlElement root = xmlDoc.DocumentElement;
                 // Each order is handled on its own. A failure marks only that node "ER" and the
                 // loop moves on. Failures outside this loop abort the whole batch.
-                foreach (XmlNode xmlDocNode in root)
+                foreach (XmlNode xmlDocNode in root.SelectNodes("*"))
                 {
                     String status = null;
                     String er_desc = null;

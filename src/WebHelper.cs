@@ -30,10 +30,12 @@ namespace AxLDD2
             {
                 stream.Write(charsToPost, 0, charsToPost.Length);
             }
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-            this.cookieContainer.Add(response.Cookies);
-            string result = new StreamReader(response.GetResponseStream()).ReadToEnd();
-            return result;
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            {
+                this.cookieContainer.Add(response.Cookies);
+                string result = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                return result;
+            }
         }
 
         public string GetRequest(Uri url)
@@ -43,10 +45,12 @@ namespace AxLDD2
             request.ContentType = this.contentType;
             request.Method = "GET";
             request.CookieContainer = this.cookieContainer;
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-            string result = new StreamReader(response.GetResponseStream()).ReadToEnd();
-            this.cookieContainer.Add(response.Cookies);
-            return result;
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            {
+                string result = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                this.cookieContainer.Add(response.Cookies);
+                return result;
+            }
         }
 
         private void printCookie(CookieCollection cookieCollection)
