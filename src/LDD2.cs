@@ -205,8 +205,8 @@ namespace AxLDD2
 
             String json = JsonConvert.SerializeObject(obj);
 
-            dynamic authResonse = PostJson(BASE_SSO_HOST + authAddsUrl, json);
-            String authCode = authResonse.authCode;
+            dynamic authResponse = PostJson(BASE_SSO_HOST + authAddsUrl, json);
+            String authCode = authResponse.authCode;
 
             dynamic accessResponse = GetJson(BASE_WEB_HOST + getAccessTokenAddsUrl + authCode);
             return accessResponse.sessionId;
@@ -290,10 +290,10 @@ namespace AxLDD2
                     try
                     {
                         // A missing N_PL element throws here, and that order is marked "ER".
-                        var nPost = xmlDocNode.SelectSingleNode("N_PL").InnerText;
+                        var nPl = xmlDocNode.SelectSingleNode("N_PL").InnerText;
 
                         var xmlAttribute = xmlDoc.CreateAttribute("N_PL");
-                        xmlAttribute.Value = nPost;
+                        xmlAttribute.Value = nPl;
                         // The number is copied into an attribute before OuterXml is taken, so it
                         // is part of the data sent.
                         xmlDocNode.Attributes.SetNamedItem(xmlAttribute);
@@ -373,15 +373,15 @@ namespace AxLDD2
                     xmlAttribute_DOC_ID.Value = docId;
                     xmlDocNode.Attributes.SetNamedItem(xmlAttribute_DOC_ID);
 
-                    var xmlAttribute_STATUSS = xmlDoc.CreateAttribute("STATUS");
-                    xmlAttribute_STATUSS.Value = status;
-                    xmlDocNode.Attributes.SetNamedItem(xmlAttribute_STATUSS);
+                    var xmlAttribute_STATUS = xmlDoc.CreateAttribute("STATUS");
+                    xmlAttribute_STATUS.Value = status;
+                    xmlDocNode.Attributes.SetNamedItem(xmlAttribute_STATUS);
 
                     if (er_desc != null && !"".Equals(er_desc))
                     {
-                        var xmlAttribNamedItem_ER_DESCR = xmlDoc.CreateAttribute("ER_DESCR");
-                        xmlAttribNamedItem_ER_DESCR.Value = er_desc;
-                        xmlDocNode.Attributes.SetNamedItem(xmlAttribNamedItem_ER_DESCR);
+                        var xmlAttribute_ER_DESCR = xmlDoc.CreateAttribute("ER_DESCR");
+                        xmlAttribute_ER_DESCR.Value = er_desc;
+                        xmlDocNode.Attributes.SetNamedItem(xmlAttribute_ER_DESCR);
                     }
                 }
             }
