@@ -9,7 +9,7 @@ namespace AxLDD2
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface ILDD2
     {
-        string addDocs(String xmlData);
+        string addDocs(String path2XmlData);
 
         string getDocsStatuses(String unp, String date);
 
