@@ -104,8 +104,7 @@ namespace AxLDD2
         /// </summary>
         private dynamic GetJson(String fullUrl)
         {
-            var action = "GetJson";
-            logger.Info("===========================> APP_VERSION=" + getAppVersion() + "   METHOD = " + action);
+            logger.Info("===========================> APP_VERSION=" + getAppVersion() + "   METHOD = GetJson");
             logger.Info("URL=" + fullUrl);
 
             Uri uri = new Uri(String.Format(fullUrl));
@@ -126,8 +125,7 @@ namespace AxLDD2
         /// </summary>
         private dynamic PostJson(String fullUrl, String json)
         {
-            var action = "PostJson";
-            logger.Info("===========================> APP_VERSION=" + getAppVersion() + "   METHOD = " + action);
+            logger.Info("===========================> APP_VERSION=" + getAppVersion() + "   METHOD = PostJson");
             logger.Info("URL=" + fullUrl);
             logger.Info("BODY=" + json);
 
@@ -151,8 +149,7 @@ namespace AxLDD2
             using (SHA256 mySHA256 = SHA256.Create())
             {
                 var bHash = mySHA256.ComputeHash(bytes);
-                var str = BitConverter.ToString(bHash);
-                return str.Replace("-", "");
+                return BitConverter.ToString(bHash).Replace("-", "");
             }
         }
 

@@ -33,8 +33,7 @@ namespace AxLDD2
             using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
             {
                 this.cookieContainer.Add(response.Cookies);
-                string result = new StreamReader(response.GetResponseStream()).ReadToEnd();
-                return result;
+                return new StreamReader(response.GetResponseStream()).ReadToEnd();
             }
         }
 
